@@ -1,0 +1,12 @@
+namespace PixelCrash.Entities
+{
+	/// <summary>
+	/// The colour modes the player can switch between.
+	/// </summary>
+	public enum PlayerMode
+	{
+		Red,
+		Green,
+		Blue
+	}
+}
