@@ -37,7 +37,7 @@ namespace PixelCrash
         /// Initializes a new instance of the Manager class
         /// </summary>
         public Manager():
-            base(screenWidth, screenHeight, false, true, true, FullscreenMode.Stretched, Keys.F12)
+            base(screenWidth, screenHeight, false, true, true, FullscreenMode.Stretch, Keys.F12)
         {
 			// Setting this in the constructor makes the effect on by default until something
 			// changes it.

@@ -5,7 +5,7 @@ namespace Indigo.Framework.Xml
 {
     public static class XmlHelper
     {
-        public static void AddNameTo(XElement ele, string name)
+        public static void AddNameTo(this XElement ele, string name)
         {
             // The attribute is omitted for a null or empty name, so readers must allow it to be
             // missing.

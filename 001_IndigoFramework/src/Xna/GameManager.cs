@@ -4,17 +4,16 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 using Indigo.Framework.Xna.Input;
+using Indigo.Framework.Xna.Desktop;
 using Indigo.Framework.Xna.Fonts;
 using Indigo.Framework.Xna.GUI;
 using Indigo.Framework.Xna.GUI.Widgets;
 using Indigo.Framework.IO;
 using Indigo.Framework.Imaging;
-using OpenTK;
 
 namespace Indigo.Framework.Xna
 {
@@ -79,10 +78,11 @@ namespace Indigo.Framework.Xna
             // example 1920/1080 gives 1.8.
             aspectRatio = Math.Round((double)GraphicsAdapter.DefaultAdapter.CurrentDisplayMode.Width / 
                 GraphicsAdapter.DefaultAdapter.CurrentDisplayMode.Height, 1);
-            //https://msdn.microsoft.com/en-us/library/system.windows.forms.systeminformation.doubleclicktime(v=vs.110).aspx
-            doubleClickTime = TimeSpan.FromMilliseconds(System.Windows.Forms.SystemInformation.DoubleClickTime);
+            // SDL exposes no double-click time; 500 ms is the Windows default.
+            doubleClickTime = TimeSpan.FromMilliseconds(500);
 
-            SetResolution(fullscreen, false);
+            // Applied here, so the GraphicsDevice exists for a subclass constructor's content.
+            SetResolution(fullscreen);
 
             reservedKeys = new List<ButtonOrKey>();
             reservedKeys.Add(new ButtonOrKey(screenshotKey));
@@ -132,12 +132,11 @@ namespace Indigo.Framework.Xna
 
             vSync = val;
             graphics.SynchronizeWithVerticalRetrace = vSync;
-            // The fixed time step is tied to vsync and targets one frame per display refresh.
-            // Example: 60 Hz gives 10,000,000 / 60 ≈ 166,667 ticks.
+            // The fixed time step is tied to vsync and targets one frame per display refresh,
+            // taken as 60 Hz (MonoGame reports no refresh rate): 10,000,000 / 60 ≈ 166,667 ticks.
             IsFixedTimeStep = vSync;
             TargetElapsedTime = TimeSpan.FromTicks(
-                Calc.Round((double)TimeSpan.FromSeconds(1).Ticks / 
-                GraphicsAdapter.DefaultAdapter.CurrentDisplayMode.RefreshRate));
+                Calc.Round((double)TimeSpan.FromSeconds(1).Ticks / 60));
             if (apply)
                 ApplyGraphicsChanges();
         }
@@ -419,22 +418,16 @@ namespace Indigo.Framework.Xna
             base.Draw(gameTime);
         }
 
-        public void SetHardwareCursor(System.Drawing.Bitmap bitmap, Point? hotSpot = null)
-        {
-            if (!hotSpot.HasValue)
-                hotSpot = Point.Zero;
-            var cursor = CursorHelper.CreateCursor(bitmap, 
-                new System.Drawing.Point(hotSpot.Value.X, hotSpot.Value.Y));
-            System.Windows.Forms.Control.FromHandle(this.Window.Handle).Cursor = cursor;
-            IsMouseVisible = true;
-        }
         public void SetHardwareCursor(SourceTexture texture, Point? hotSpot = null)
         {
-            SetHardwareCursor(texture.ToBitmap(), hotSpot);
+            SetHardwareCursor(texture.Texture, hotSpot);
         }
         public void SetHardwareCursor(Texture2D texture, Point? hotSpot = null)
         {
-            SetHardwareCursor(texture.ToBitmap(), hotSpot);
+            if (!hotSpot.HasValue)
+                hotSpot = Point.Zero;
+            Mouse.SetCursor(MouseCursor.FromTexture2D(texture, hotSpot.Value.X, hotSpot.Value.Y));
+            IsMouseVisible = true;
         }
 
         public bool VSync

@@ -111,7 +111,7 @@ namespace PixelCrash.AI
                 firing = true;
 
             // Each shot turns the direction by 0.5 radians from the last, which makes the spiral.
-            target = target.Rotate(.5f);
+            target = Vector2Extensions.Rotate(target, .5f);
             // Aims at a point one unit from the shooter's center, so the direction is just the
             // rotated vector.
             Fire(from, from.GetCenter() + target);
@@ -158,7 +158,7 @@ namespace PixelCrash.AI
             Vector2 dir = target;
             // The swing is sin(FireTime*25π)/4, so at most ±0.25 radians; it only changes if the
             // caller updates FireTime.
-            Fire(from, dir.Rotate((float)Math.Sin(FireTime.TotalSeconds * MathHelper.Pi * 25) / 4), true);
+            Fire(from, Vector2Extensions.Rotate(dir, (float)Math.Sin(FireTime.TotalSeconds * MathHelper.Pi * 25) / 4), true);
             return !firing;
         }
         public override void UpdateTrajectory(Bullet bullet)

@@ -70,7 +70,7 @@ namespace PixelCrash.AI
 			else firing = true;
 
 			// Rotate the target vector so we fire in a new direction
-			target = target.Rotate(0.5f);
+			target = Vector2Extensions.Rotate(target, 0.5f);
 
 			// Fire in the target direction
 			Fire(from, from.GetCenter() + target, false);
@@ -80,7 +80,7 @@ namespace PixelCrash.AI
 			{
 				// Extra shots are spaced evenly round the circle; 4 directions puts them at 90,
 				// 180 and 270 degrees from the target.
-				Vector2 circle = target.Rotate((float)((i + 1) * ((Math.PI * 2) / directions)));
+				Vector2 circle = Vector2Extensions.Rotate(target, (float)((i + 1) * ((Math.PI * 2) / directions)));
 				Fire(from, from.GetCenter() + circle, false);
 			}
 

@@ -34,10 +34,10 @@ namespace PixelCrash.AI
 			else this.firing = true;
 			Vector2 dest = target;
 			// Sweeps the aim sinusoidally by up to ±1/4 radian as FireTime advances.
-			dest = dest.Rotate(((float)Math.Sin(this.FireTime.TotalSeconds * (float)Math.PI * 25)) / 4);
+			dest = Vector2Extensions.Rotate(dest, ((float)Math.Sin(this.FireTime.TotalSeconds * (float)Math.PI * 25)) / 4);
 			// Side shots go out at ±45° from the swept center shot, so the three move as a fan.
-			Vector2 left = dest.Rotate((float)Math.PI / 4);
-			Vector2 right = dest.Rotate(-(float)Math.PI / 4);
+			Vector2 left = Vector2Extensions.Rotate(dest, (float)Math.PI / 4);
+			Vector2 right = Vector2Extensions.Rotate(dest, -(float)Math.PI / 4);
 			Fire(from, dest, true);
 			Fire(from, left, true);
 			Fire(from, right, true);

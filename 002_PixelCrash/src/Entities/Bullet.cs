@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Indigo.Framework.Xna;
 using PixelCrash.AI;
 using PixelCrash.Graphics;
-using PixelCrash.Weapons;
 
 namespace PixelCrash.Entities
 {

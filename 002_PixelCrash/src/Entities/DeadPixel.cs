@@ -9,7 +9,8 @@ namespace PixelCrash.Entities
 {
     public class DeadPixel : Mobile
     {
-        private float width, height, dmgScalar;
+        private float width, height;
+        protected float dmgScalar;
         private int level;
 
         private Vector2 baseTarget;
@@ -46,7 +47,7 @@ namespace PixelCrash.Entities
         {
             // Aim halfway between the unbent target and that target rotated by Rotation, which
             // bends the path. A zero target means none, so it is left alone.
-            if(target != Vector2.Zero) this.target = (this.baseTarget.Rotate(this.Rotation) + this.baseTarget)/2;
+            if(target != Vector2.Zero) this.target = (Vector2Extensions.Rotate(this.baseTarget, this.Rotation) + this.baseTarget)/2;
             base.Move(elapsed);
         }
 

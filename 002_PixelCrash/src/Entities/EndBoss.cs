@@ -49,9 +49,13 @@ namespace PixelCrash.Entities
 		/// <param name="dmg">Damage to deal.</param>
 		public override void TakeDamage(float dmg)
 		{
+			// Killed earlier this step: the death below must not run twice.
+			if (hitPoints <= 0)
+				return;
+
 			// One large hit may cross several thresholds, so every stage passed is begun in order
 			// before the damage is applied.
-			while (stage + 1 < stagePoints.Count && hitPoints - dmg <= stagePoints[stage + 1] && hitPoints > stagePoints[stage + 1])
+			while (stage + 1 < stagePoints.Count && hitPoints - dmg * dmgScalar <= stagePoints[stage + 1] && hitPoints > stagePoints[stage + 1])
 				BeginStage(stage + 1);
 
 			// Stages are checked against hit points before this call, since afterwards the
@@ -74,9 +78,9 @@ namespace PixelCrash.Entities
 				PowerUp power;
 				switch (random.Next(4))
 				{
-					default: power = new RedPowerUp(null, level: 0.05f); break;
-					case 1: power = new GreenPowerUp(null, level: 0.05f); break;
-					case 2: power = new BluePowerUp(null, level: 0.05f); break;
+					default: power = new RedPowerUp(null, amount: 0.05f); break;
+					case 1: power = new GreenPowerUp(null, amount: 0.05f); break;
+					case 2: power = new BluePowerUp(null, amount: 0.05f); break;
 					case 3: power = new HealthPowerUp(null); break;
 				}
 
@@ -123,11 +127,11 @@ namespace PixelCrash.Entities
 
 				// Choose the closest x or y value to the mid point and place along the edge of the screen.
 				if (Math.Abs(spawn.Y) > Math.Abs(spawn.X))
-					spawned.SetPosition(new Vector2(spawn.X * Maps.Room.DefaultWidth, spawn.Y > 0 ? Maps.Room.DefaultHeight : 0));
+					spawned.SetPosition(new Vector2(midPoint.X + spawn.X * midPoint.X, spawn.Y > 0 ? Maps.Room.DefaultHeight : 0));
 				else
-					spawned.SetPosition(new Vector2(spawn.X > 0 ? Maps.Room.DefaultWidth : 0, spawn.Y * Maps.Room.DefaultHeight));
+					spawned.SetPosition(new Vector2(spawn.X > 0 ? Maps.Room.DefaultWidth : 0, midPoint.Y + spawn.Y * midPoint.Y));
 
-				spawn = spawn.Rotate(MathHelper.PiOver2);
+				spawn = Vector2Extensions.Rotate(spawn, MathHelper.PiOver2);
 
 				Engine.AddEntity(spawned);
 				spawnedMobs.Add(spawned);

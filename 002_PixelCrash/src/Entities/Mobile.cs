@@ -185,6 +185,9 @@ namespace PixelCrash.Entities
 
         public virtual void TakeDamage(float dmg)
         {
+            // Killed earlier this step, removal still queued: it must not die twice.
+            if (hitPoints <= 0)
+                return;
             hitPoints -= dmg;
 
             if (OnDamage != null)

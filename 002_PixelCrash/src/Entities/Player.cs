@@ -193,10 +193,10 @@ namespace PixelCrash.Entities
                     // degrees each way. The true argument presumably marks the target as relative.
                     target -= GetCenter();
                     Vector2 p = target;
-                    p = p.Rotate((float)Math.PI / 8);
+                    p = Vector2Extensions.Rotate(p, (float)Math.PI / 8);
                     BulletPattern.Fire(this, p, true);
                     p = target;
-                    p = p.Rotate((float)-Math.PI / 8);
+                    p = Vector2Extensions.Rotate(p, (float)-Math.PI / 8);
                     BulletPattern.Fire(this, p, true);
                 }
                 // Only a successful shot resets the cooldown, so failed calls never delay the next

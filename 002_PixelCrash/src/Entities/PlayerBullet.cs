@@ -4,7 +4,6 @@ using Indigo.Framework.Xna;
 using Indigo.Framework.Random;
 using PixelCrash.AI;
 using PixelCrash.Graphics;
-using PixelCrash.Weapons;
 
 namespace PixelCrash.Entities
 {

@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using Indigo.Framework.Xna;
-using PixelCrash.Physics;
 
 namespace PixelCrash.Entities
 {

@@ -414,7 +414,7 @@ namespace PixelCrash.GameModes {
 			this.inMenus = false;
 			lastTime = totalGameTime;
 			flashTime = totalGameTime;
-			player = new Player(null, position:Vector2.Zero, speed:250);
+			player = new Player(null, pos:Vector2.Zero, maxSpeed:250);
 			player.SetPosition(new Vector2((Room.DefaultWidth - player.Width) / 2, (Room.DefaultHeight - player.Height) / 2));
 			player.OnOutOfBounds += TryZone;
 			player.OnDamage += mob_OnDamage;

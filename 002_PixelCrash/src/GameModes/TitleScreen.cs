@@ -63,7 +63,7 @@ namespace PixelCrash.GameModes
         public override void BindKeys()
         {
             base.BindKeys();
-            this.inputHandler.Bind(Keys.Escape, 0, KeyboardEvent.KeyDown, Cancel);
+            this.inputHandler.Bind(Keys.Escape, 0, KeyboardEvent.Pressed, Cancel);
         }
         public override void LoadContent(TimeSpan totalGameTime)
         {
@@ -217,7 +217,7 @@ namespace PixelCrash.GameModes
         {
             // The menu eases down to y = 326 over 0.66 s; Draw applies the position while this
             // TimeOut runs.
-            this.menuDrop = new TimeOut(totalGameTime, TimeSpan.FromSeconds(.66d), new BackEase(BackOffAmount: .5, mode: EaseMode.In));
+            this.menuDrop = new TimeOut(totalGameTime, TimeSpan.FromSeconds(.66d), new BackEase(amplitude: .5, mode: EaseMode.In));
             this.timeOuts.Add(this.menuDrop);
             new PCSound(this.Content.LoadSound("select"), SoundType.Sfx).Play();
             this.mainMenu.Show();
@@ -369,10 +369,10 @@ namespace PixelCrash.GameModes
                         // sin(Progress * 50) switches sign about every 0.06 of progress, toggling
                         // the face on and off.
                         if (Math.Sin(this.afterDropPause.Progress * 50) > 0)
-                            this.player.DrawFace(this.batch, this.curTarget, TimeSpan.Zero, true, quickFrames: true);
+                            this.player.DrawFace(this.batch, this.curTarget, TimeSpan.Zero, true, blink: true);
                     }
                     else if (this.afterDropPause.Progress >= 0.55 && this.afterDropPause.Progress < 0.75)
-                        this.player.DrawFace(this.batch, this.curTarget, TimeSpan.Zero, true, quickFrames: true);
+                        this.player.DrawFace(this.batch, this.curTarget, TimeSpan.Zero, true, blink: true);
                     else if (this.afterDropPause.Progress >= 0.75)
                         this.player.DrawFace(this.batch, this.curTarget, totalGameTime, true, true, true);
 

@@ -39,5 +39,10 @@ namespace PixelCrash.Graphics
 		{
 			get { return texture.Height; }
 		}
+
+		public int TextureIndex
+		{
+			get { return 0; }
+		}
 	}
 }

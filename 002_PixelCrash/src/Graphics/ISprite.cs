@@ -12,5 +12,6 @@ namespace PixelCrash.Graphics
 
 		float Width { get; }
 		float Height { get; }
+		int TextureIndex { get; }
 	}
 }

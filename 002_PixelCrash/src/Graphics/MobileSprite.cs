@@ -39,8 +39,8 @@ namespace PixelCrash.Graphics
         /// <param name="index">Index of the texture.</param>
         public void SetTexture(int index)
         {
-            // An index outside the array is ignored and the current frame is kept.
-            if (index >= 0 && index < textures.Length && textures[textureIndex] != null)
+            // An index outside the array or naming no texture is ignored and the current frame is kept.
+            if (index >= 0 && index < textures.Length && textures[index] != null)
                 textureIndex = index;
         }
 

@@ -52,6 +52,9 @@ namespace Indigo.Framework.Xna.GUI.Widgets
         // Constructors.
         #region Label(..)
 
+        public Label(string text, Font font)
+            : this(text, font, 0, 0) { }
+
         public Label(string text, Font font, int x, int y, bool bold = false, bool italic = false)
             : this("", text, font, x, y, bold, italic) { }
 

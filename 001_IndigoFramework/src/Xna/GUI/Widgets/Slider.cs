@@ -92,7 +92,7 @@ namespace Indigo.Framework.Xna.GUI.Widgets
         protected override void MouseDown(int x, int y, MouseButton button)
         {
  	        base.MouseDown(x, y, button);
-            if (button == MouseButton.LeftButton)
+            if (button == MouseButton.Left)
                 DragSlider(x);
         }
 

@@ -1,0 +1,9 @@
+namespace Indigo.Framework.Easing
+{
+    public enum EaseMode
+    {
+        In,
+        Out,
+        InOut
+    }
+}

@@ -1,0 +1,9 @@
+namespace Indigo.Framework.IO
+{
+    public enum LogType
+    {
+        Info,
+        Warning,
+        Error
+    }
+}

@@ -1,0 +1,9 @@
+namespace Indigo.Framework.Xna
+{
+    public enum CenterOptions
+    {
+        Horizontal,
+        Vertical,
+        Both
+    }
+}
