@@ -7,15 +7,15 @@ using Xunit;
 
 namespace PixelCrash.Tests
 {
-	/// <summary>One game window for the whole run (tests run under Xvfb), so that tests have a GraphicsDevice.</summary>
+	/// <summary>The game itself, started once for the whole run (tests run under Xvfb): its first frame loads the title screen.</summary>
 	public sealed class DeviceFixture : IDisposable
 	{
-		public Game Game { get; private set; }
+		public Manager Game { get; private set; }
 
 		public DeviceFixture()
 		{
-			Game = new Game();
-			new GraphicsDeviceManager(Game).ApplyChanges();
+			Game = new Manager();
+			Game.RunOneFrame();
 		}
 
 		public GraphicsDevice GraphicsDevice
