@@ -70,7 +70,7 @@ namespace PixelCrash.GameModes
             base.LoadContent(totalGameTime);
             // PreserveContents keeps the scene drawn here intact until the post effect samples it
             // in Draw.
-            this.screen = new RenderTarget2D(this.GraphicsDevice, Engine.ScreenWidth, Engine.ScreenHeight, false, SurfaceFormat.Color, DepthFormat.Depth24, 4, RenderTargetUsage.PreserveContents);
+            this.screen = new RenderTarget2D(this.GraphicsDevice, this.GraphicsDevice.PresentationParameters.BackBufferWidth, this.GraphicsDevice.PresentationParameters.BackBufferHeight, false, SurfaceFormat.Color, DepthFormat.Depth24, 4, RenderTargetUsage.PreserveContents);
             this.batch = new SpriteBatch(this.GraphicsDevice);
             this.logo = this.Content.LoadTexture("logo");
             this.mainMenuTexture = this.Content.LoadTexture("mainmenu");
@@ -338,6 +338,8 @@ namespace PixelCrash.GameModes
             // through the post shader afterwards.
             if (((Manager)this.manager).TVEffect)
                 this.GraphicsDevice.SetRenderTarget(this.screen);
+            // The scene and the GUI are drawn in the game's area, centred on a larger screen.
+            this.GraphicsDevice.Viewport = this.manager.Viewport;
 
             this.GraphicsDevice.Clear(new Color(0, 128, 128));
             this.batch.Begin(SpriteSortMode.Immediate, this.tint);
@@ -396,6 +398,7 @@ namespace PixelCrash.GameModes
                 this.batch.Begin(SpriteSortMode.Immediate, this.post);
                 this.batch.Draw(this.screen, Vector2.Zero, Color.White);
                 this.batch.End();
+                this.GraphicsDevice.Viewport = this.manager.Viewport;
             }
 
             // Logo and fade are drawn after the post pass so the TV effect does not touch them.
@@ -404,7 +407,7 @@ namespace PixelCrash.GameModes
             // top.
             this.batch.Draw(this.logo, new Vector2(Engine.ScreenWidth / 2, 24 + this.logo.Height / 2 * this.logoScale), null, Color.White, 0, new Vector2(this.logo.Width / 2, this.logo.Height / 2), this.logoScale, SpriteEffects.None, 0);
             if (this.timeOuts.Contains(this.fadeOutTime))
-                this.batch.Draw(this.fill, this.manager.Viewport.ToRectangle(), Color.Black * (float)this.fadeOutTime.Modifier);
+                this.batch.Draw(this.fill, new Rectangle(0, 0, Engine.ScreenWidth, Engine.ScreenHeight), Color.Black * (float)this.fadeOutTime.Modifier);
             this.batch.End();
 
             base.Draw(totalGameTime);
