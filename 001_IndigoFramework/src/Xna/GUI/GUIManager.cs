@@ -65,7 +65,7 @@ namespace Indigo.Framework.Xna.GUI
             // passToGame and mouseInWidget are shared by ref across all these calls.
             for (int i = this.children.Count - 1; i >= 0; i--)
             {
-                Widget w = this.children[i].UpdateAll(currentTime, 0, 0, game.Viewport.ToRectangle(), ref passToGame,
+                Widget w = this.children[i].UpdateAll(currentTime, game.Viewport.X, game.Viewport.Y, game.Viewport.ToRectangle(), ref passToGame,
                                                       ref mouseInWidget, true);
                 if (w != null && tmpFocus == null)
                 {
@@ -108,7 +108,7 @@ namespace Indigo.Framework.Xna.GUI
                 if (game.GraphicsDevice.Viewport.ToRectangle() != prev)
                     game.GraphicsDevice.Viewport = game.Viewport;
 
-                w.RenderAll(this.spriteBatch, 0, 0, prev);
+                w.RenderAll(this.spriteBatch, prev.X, prev.Y, prev);
             }
             game.GraphicsDevice.Viewport = game.Viewport;
         }

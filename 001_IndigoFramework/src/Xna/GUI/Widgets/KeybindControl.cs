@@ -1,4 +1,5 @@
 using Indigo.Framework.Xna.Fonts;
+using Microsoft.Xna.Framework.Input;
 
 namespace Indigo.Framework.Xna.GUI.Widgets
 {
@@ -12,6 +13,7 @@ namespace Indigo.Framework.Xna.GUI.Widgets
     {
         private string previousText;
         private bool waiting;
+        private bool pressBound;
 
         public event RequestKeybindEventHandler OnRequestKeybind;
 
@@ -23,6 +25,11 @@ namespace Indigo.Framework.Xna.GUI.Widgets
 
         public override void Click()
         {
+            if (pressBound)
+            {
+                pressBound = false;
+                return;
+            }
             base.Click();
             if (!waiting)
             {
@@ -37,6 +44,8 @@ namespace Indigo.Framework.Xna.GUI.Widgets
         /// <summary>Ends the wait, keeping the current Text.</summary>
         public void Unfocus()
         {
+            // When the left button was the bound input, its release must not ask again.
+            pressBound = waiting && Mouse.GetState().LeftButton == ButtonState.Pressed;
             waiting = false;
             if (HasFocus)
                 GuiManager.SetFocus(null);
