@@ -269,6 +269,7 @@ namespace PixelCrash.Tests
 			}
 		}
 
+		[Collection("Device")]
 		public class Sounds
 		{
 			class ProbeSound : PCSound
