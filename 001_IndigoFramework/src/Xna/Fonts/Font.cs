@@ -11,12 +11,10 @@ namespace Indigo.Framework.Xna.Fonts
     /// </summary>
     public class Font
     {
-        private string name;
         private TextureFont[] faces;
 
         public Font(string name, TextureFont regular, TextureFont bold, TextureFont italic, TextureFont boldItalic)
         {
-            this.name = name;
             this.faces = new TextureFont[] { regular, bold, italic, boldItalic };
         }
 
@@ -53,11 +51,6 @@ namespace Indigo.Framework.Xna.Fonts
             TextureFont face = Face(bold, italic);
             // Speed 0 draws the whole text at once.
             face.DrawString(batch, text, x, y, color, 0, 0, true, Scale(face, size));
-        }
-
-        public string Name
-        {
-            get { return name; }
         }
 
         /// <summary>
