@@ -10,6 +10,7 @@ using Indigo.Framework.Xna.GUI;
 using Indigo.Framework.Xna.GUI.Widgets;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using PixelCrash.Entities;
 using PixelCrash.GameModes;
@@ -207,6 +208,23 @@ namespace PixelCrash.Tests
 				Click(menu.Options);
 				Assert.Equal(.4f, Audio.SfxVolume, .001f);
 			});
+		}
+
+		[Fact]
+		public void Job3_FullscreenToggledOnTheTitleResizesItsTVTargetToTheBackBuffer()
+		{
+			TitleScreen title = Start(new TitleScreen(game));
+			game.ToggleFullscreen();
+			try
+			{
+				RenderTarget2D screen = Get(title, "screen");
+				PresentationParameters back = game.GraphicsDevice.PresentationParameters;
+				Assert.Equal(new Point(back.BackBufferWidth, back.BackBufferHeight), new Point(screen.Width, screen.Height));
+			}
+			finally
+			{
+				game.ToggleFullscreen();
+			}
 		}
 
 		[Fact]

@@ -116,6 +116,13 @@ namespace PixelCrash.GameModes
             this.fill = new Texture2D(this.GraphicsDevice, 1, 1);
             this.fill.SetData(new Color[] { Color.White });
         }
+        public override void ResolutionChanged()
+        {
+            base.ResolutionChanged();
+            // The TV-effect target follows the back buffer, which a change to or from fullscreen resizes.
+            this.screen.Dispose();
+            this.screen = new RenderTarget2D(this.GraphicsDevice, this.GraphicsDevice.PresentationParameters.BackBufferWidth, this.GraphicsDevice.PresentationParameters.BackBufferHeight, false, SurfaceFormat.Color, DepthFormat.Depth24, 4, RenderTargetUsage.PreserveContents);
+        }
         public override void UnloadContent()
         {
             
