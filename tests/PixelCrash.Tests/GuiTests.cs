@@ -177,6 +177,39 @@ namespace PixelCrash.Tests
 		}
 
 		[Fact]
+		public void UpdatePassesInputToTheGameUnlessAWidgetHoldsTheMouse()
+		{
+			var manager = new GUIManager(game, gui.DefaultFont);
+			Assert.True(manager.Update(time));
+			manager.StartDrag(new Widget("", 0, 0, 10, 10));
+			Assert.False(manager.Update(time));
+		}
+
+		[Fact]
+		public void FloatOptionSlidesAndARemovedOptionTakesItsRowAlong()
+		{
+			SourceTexture tex = game.Content.LoadTexture("checkon");
+			var menu = new OptionsMenu(typeof(InputTypes), gui.DefaultFont, Color.Black, tex, tex, tex, tex, tex, null, 0, 0, 640, 480);
+			var gamma = new GameOption<float>("Gamma", defaultValue: 1f, minValue: 0f, maxValue: 1f);
+			menu.AddOption(gamma);
+			menu.AddOption(new GameOption<bool>("Hints", defaultValue: true));
+			menu.Reorder();
+			Widget rows = menu.Children.OfType<FrameWidget>().Single();
+			Widget slider = rows.NamedChildren["option:Gamma"].NamedChildren["controller"], check = rows.NamedChildren["option:Hints"].NamedChildren["controller"];
+			Feed(menu);
+
+			Rectangle r = slider.GetScreenArea();
+			Mouse(new Point(r.X, r.Center.Y));
+			Mouse(new Point(r.X, r.Center.Y), true);
+			Mouse(new Point(r.X, r.Center.Y));
+			Assert.Equal((object)0f, gamma.Value);
+
+			menu.RemoveOption("Hints");
+			Assert.False(rows.NamedChildren.ContainsKey("option:Hints"));
+			Click(Centre(check));
+		}
+
+		[Fact]
 		public void ContextMenuClosesOnClickOutsideIt()
 		{
 			var menu = new ContextMenu(Color.Black, gui.DefaultFont);
@@ -261,6 +294,22 @@ namespace PixelCrash.Tests
 				});
 				Assert.Equal(want, Pixels(b => label.RenderAll(b, 0, 0, new Rectangle(0, 0, 200, 60))));
 			}
+		}
+
+		[Fact]
+		public void LabelRedoesItsTabsWhenTheirHandlingChangesAndKeepsAFixedSize()
+		{
+			var label = new Label("", "a\tb", gui.DefaultFont, 0, 0, 200, 60, false, false, false);
+			label.TabSize = 2;
+			Assert.Equal("a  b", label.Text);
+			label.IgnoreTab = true;
+			Assert.Equal("ab", label.Text);
+			label.Text = "c\td";
+			label.IgnoreTab = false;
+			Assert.Equal("c  d", label.Text);
+
+			label.FontSize *= 2;
+			Assert.Equal(new Rectangle(0, 0, 200, 60), label.WindowArea);
 		}
 
 		[Fact]

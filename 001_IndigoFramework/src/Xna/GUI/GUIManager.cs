@@ -94,7 +94,7 @@ namespace Indigo.Framework.Xna.GUI
             // the current one and no press would ever be seen.
             this.lastMouseState = this.mouseState;
 
-            return false;
+            return passToGame;
         }
 
         public void Render()
@@ -172,6 +172,7 @@ namespace Indigo.Framework.Xna.GUI
             this.children.Remove(widget);
             if (!string.IsNullOrEmpty(widget.Name))
                 this.namedChildren.Remove(widget.Name);
+            widget.OnUnload -= this.WidgetUnloaded;
 
             return true;
         }

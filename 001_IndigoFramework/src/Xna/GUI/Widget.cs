@@ -96,6 +96,14 @@ namespace Indigo.Framework.Xna.GUI
             child.SetGuiManager(this.guiManager);
         }
 
+        /// <summary>Takes the child out of this widget, and out of its names when it has one.</summary>
+        public void RemoveChild(Widget child)
+        {
+            this.children.Remove(child);
+            if (!string.IsNullOrEmpty(child.Name))
+                this.namedChildren.Remove(child.Name);
+        }
+
         public void SetGuiManager(GUIManager manager)
         {
             this.guiManager = manager;

@@ -29,7 +29,7 @@ namespace Indigo.Framework.Xna.Input
         {
             // Upper-cased so that each character parses as a Keys name, for example "abc" becomes
             // "ABC".
-            Code = code.ToUpper();
+            Code = code.ToUpperInvariant();
             Type = cheatType;
         }
 

@@ -340,12 +340,13 @@ namespace Indigo.Framework.Xna.Input
         #endregion
 
         /// <summary>
-        /// Only the device handlers are cleared; entries in registeredEvents stay in place.
+        /// Clears the device handlers and the callbacks registered in registeredEvents.
         /// </summary>
         public void ClearBinds()
         {
             kbHandler.ClearBinds();
             mouseHandler.ClearBinds();
+            registeredEvents.Clear();
         }
 
         // Properties.

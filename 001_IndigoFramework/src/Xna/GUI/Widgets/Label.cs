@@ -83,8 +83,8 @@ namespace Indigo.Framework.Xna.GUI.Widgets
             this.Font = font;
             this.fontSize = ptSize;
             this.baseText = text;
-            // Text is processed once here; the Text setter later stores the value without
-            // processing.
+            // Text is processed here and when IgnoreTab or TabSize changes; the Text setter stores
+            // the value without processing.
             this.text = ProcessText(this.baseText);
             this.border = border;
             this.bold = bold;
@@ -111,7 +111,10 @@ namespace Indigo.Framework.Xna.GUI.Widgets
         {
             base.FontSizeChanged(fromSize, toSize);
 
-            Resize();
+            if (autoSize)
+            {
+                Resize();
+            }
         }
 
         /// <summary>
@@ -259,7 +262,7 @@ namespace Indigo.Framework.Xna.GUI.Widgets
         public string Text
         {
             get { return text; }
-            set { SetText(value); }
+            set { baseText = value; SetText(value); }
         }
 
         #endregion
@@ -324,7 +327,7 @@ namespace Indigo.Framework.Xna.GUI.Widgets
                 if (ignoreTab == value) return;
 
                 ignoreTab = value;
-                ProcessText(text);
+                SetText(ProcessText(baseText));
             }
         }
 
@@ -339,7 +342,7 @@ namespace Indigo.Framework.Xna.GUI.Widgets
                 if (tabSize == value) return;
 
                 tabSize = value;
-                ProcessText(text);
+                SetText(ProcessText(baseText));
             }
         }
 

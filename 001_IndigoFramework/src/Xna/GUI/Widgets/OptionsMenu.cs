@@ -269,10 +269,12 @@ namespace Indigo.Framework.Xna.GUI.Widgets
 			var option = gameOptions[optionName];
 			if (option.Type == typeof(int) || option.Type == typeof(float) || option.Type == typeof(double))
 			{
-				// The slider reports a double. Int options are rounded to match the exact-type
-				// cast in GameOption<T>.Value.
+				// The slider reports a double. Int options are rounded and float options narrowed to
+				// match the exact-type cast in GameOption<T>.Value.
 				if (option.Type == typeof(int))
 					option.Value = Calc.Round(newValue);
+				else if (option.Type == typeof(float))
+					option.Value = (float)newValue;
 				else
 					option.Value = newValue;
 			}
@@ -295,9 +297,11 @@ namespace Indigo.Framework.Xna.GUI.Widgets
 
 		public void RemoveOption(string key)
 		{
-			// Only removes the dictionary entry. The row widget stays in the container, and
-			// Reorder no longer positions it.
+			// Removes the dictionary entry and the option's row widget.
 			gameOptions.Remove(key);
+			Widget row;
+			if (optionsContainer.NamedChildren.TryGetValue(optionPrefix + key, out row))
+				optionsContainer.RemoveChild(row);
 		}
 
 		/// <summary>
@@ -442,12 +446,12 @@ namespace Indigo.Framework.Xna.GUI.Widgets
 							Enum key = Enum.Parse(inputType, name) as Enum;
 							if (key != null && keybinds.ContainsKey(key.ToString()))
 							{
-								var kb = keybinds[name];
+								var kb = keybinds[key.ToString()];
 								var binds = new List<ButtonOrKey>();
 								XElementToICollection.FromXml(binds, item);
 								// The menu's Keybind takes this list as its own storage.
 								kb.SetBinds(binds);
-								var widgetName = keybindPrefix + name;
+								var widgetName = keybindPrefix + key.ToString();
 								if (optionsContainer.NamedChildren.ContainsKey(widgetName))
 								{
 									for (var i = 0; i < binds.Count; i++)

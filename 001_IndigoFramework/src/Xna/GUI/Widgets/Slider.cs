@@ -67,7 +67,7 @@ namespace Indigo.Framework.Xna.GUI.Widgets
                 return;
 
             // InvariantCulture keeps "." as the decimal separator whatever the system locale is.
-            Label = new Label(val.ToString(System.Globalization.CultureInfo.InvariantCulture), Font);
+            Label = new Label(Math.Round(val, labelPrecision).ToString(System.Globalization.CultureInfo.InvariantCulture), Font);
             Label.ClickThrough = true;
             AddChild(Label);
             RepositionLabel();
@@ -119,8 +119,8 @@ namespace Indigo.Framework.Xna.GUI.Widgets
 
             if (barTexture != null)
             {
-                // If max equals min this divides by zero.
-                double ratio = (val - min) / (max - min);
+                // An empty range (max equals min) draws no bar.
+                double ratio = max == min ? 0 : (val - min) / (max - min);
                 batch.Draw(barTexture, new Rectangle(x, y, Calc.Round(clientArea.Width * ratio), WindowArea.Height), new Rectangle(0, 0, Calc.Round(barTexture.Width * ratio), barTexture.Height), Color.White * Opacity);
             }
         }
