@@ -420,6 +420,36 @@ namespace PixelCrash.Tests
 			Assert.All(minions, m => Assert.True(m.HitPoints <= 0));
 			Assert.Contains(boss, deleted);
 			Assert.Equal(100, added.OfType<PowerUp>().Count() - minions.Sum(m => m.Loot.Count));
+
+			// With the default 4 HP the thresholds are 4, 3, 3, ...: a first hit of 1 begins stages 1 to 3.
+			var small = new EndBoss(null, Vector2.Zero);
+			small.AI = new BossAI(small, null, TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(2), new Random(1));
+			added.Clear();
+			small.TakeDamage(1);
+			Assert.Equal(12, added.Count);
+		}
+
+		[Fact]
+		public void EveryCallOfAVolleyFiresItsShotsTheLastOneToo()
+		{
+			var from = new DeadPixel(null, new Vector2(100, 100));
+			var to = new DeadPixel(null, new Vector2(400, 300));
+			var patterns = new[]
+			{
+				Tuple.Create((BulletPattern)new SpiralPattern(new Random(1)), 1),
+				Tuple.Create((BulletPattern)new SinePattern(new Random(1)), 1),
+				Tuple.Create((BulletPattern)new SinePincerPattern(new Random(1)), 3),
+				Tuple.Create((BulletPattern)new PinwheelPattern(new Random(1)) { Directions = 4 }, 4),
+			};
+			foreach (var p in patterns)
+			{
+				added.Clear();
+				int calls = 1;
+				while (!p.Item1.Fire(from, to))
+					calls++;
+				Assert.Equal(p.Item1.MaxCount - 1, calls);
+				Assert.Equal(calls * p.Item2, added.Count);
+			}
 		}
 	}
 }

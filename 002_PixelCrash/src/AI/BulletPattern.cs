@@ -105,7 +105,6 @@ namespace PixelCrash.AI
             {
                 count = 0;
                 firing = false;
-                target = Vector2.Zero;
             }
             else
                 firing = true;
@@ -115,6 +114,9 @@ namespace PixelCrash.AI
             // Aims at a point one unit from the shooter's center, so the direction is just the
             // rotated vector.
             Fire(from, from.GetCenter() + target);
+            // After the last shot the next call starts a new burst.
+            if (!firing)
+                target = Vector2.Zero;
             return !firing;
         }
         public override void UpdateTrajectory(Bullet bullet)
@@ -149,7 +151,6 @@ namespace PixelCrash.AI
             {
                 count = 0;
                 firing = false;
-                target = Vector2.Zero;
             }
             else
                 firing = true;
@@ -159,6 +160,8 @@ namespace PixelCrash.AI
             // The swing is sin(FireTime*25π)/4, so at most ±0.25 radians; it only changes if the
             // caller updates FireTime.
             Fire(from, Vector2Extensions.Rotate(dir, (float)Math.Sin(FireTime.TotalSeconds * MathHelper.Pi * 25) / 4), true);
+            if (!firing)
+                target = Vector2.Zero;
             return !firing;
         }
         public override void UpdateTrajectory(Bullet bullet)

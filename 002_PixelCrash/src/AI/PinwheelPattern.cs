@@ -31,7 +31,7 @@ namespace PixelCrash.AI
 		#region Constructor
 
 		/// <summary>
-		/// maxCount is the number of fire calls in a volley, and the last of them ends it.
+		/// A volley is maxCount - 1 fire calls, and the last of them ends it.
 		/// </summary>
 		public PinwheelPattern(Random random, int maxCount = 30) : base(random)
 		{
@@ -65,7 +65,6 @@ namespace PixelCrash.AI
 			{
 				count = 0;
 				firing = false;
-				target = Vector2.Zero;
 			}
 			else firing = true;
 
@@ -83,6 +82,10 @@ namespace PixelCrash.AI
 				Vector2 circle = Vector2Extensions.Rotate(target, (float)((i + 1) * ((Math.PI * 2) / directions)));
 				Fire(from, from.GetCenter() + circle, false);
 			}
+
+			// The volley is over: the next call picks a new angle
+			if (!firing)
+				target = Vector2.Zero;
 
 			// Enough to indicate we're finished if we are
 			return !firing;

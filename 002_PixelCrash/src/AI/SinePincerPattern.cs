@@ -29,7 +29,6 @@ namespace PixelCrash.AI
 			{
 				count = 0;
 				this.firing = false;
-				target = Vector2.Zero;
 			}
 			else this.firing = true;
 			Vector2 dest = target;
@@ -41,6 +40,8 @@ namespace PixelCrash.AI
 			Fire(from, dest, true);
 			Fire(from, left, true);
 			Fire(from, right, true);
+			if (!firing)
+				target = Vector2.Zero;
 			// True signals BaseAI that the volley is over.
 			return !firing;
 		}

@@ -26,7 +26,8 @@ namespace PixelCrash.Entities
 			float dmgScalar = 1f) : base(id, pos, maxSpeed, level, size, target, hitPoints, dmgScalar)
 		{
 			// Each stage spans an eighth of the starting hit points; with 4 hit points that is
-			// 0.5, giving thresholds 4, 4, 3, 2, 2, 1, 1 after rounding.
+			// 0.5, giving thresholds 4, 3, 3, 2, 2, 1, 1 after rounding; the first equals the starting
+			// hit points, so the first hit begins stage 1.
 			double stages = hitPoints / 8d;
 			double left = hitPoints;
 			// Entry zero is the full hit points, so stage 0 is the starting stage and later
@@ -55,7 +56,7 @@ namespace PixelCrash.Entities
 
 			// One large hit may cross several thresholds, so every stage passed is begun in order
 			// before the damage is applied.
-			while (stage + 1 < stagePoints.Count && hitPoints - dmg * dmgScalar <= stagePoints[stage + 1] && hitPoints > stagePoints[stage + 1])
+			while (stage + 1 < stagePoints.Count && hitPoints - dmg * dmgScalar <= stagePoints[stage + 1] && hitPoints >= stagePoints[stage + 1])
 				BeginStage(stage + 1);
 
 			// Stages are checked against hit points before this call, since afterwards the

@@ -125,7 +125,10 @@ namespace PixelCrash.GameModes
         }
         public override void UnloadContent()
         {
-            
+            base.UnloadContent();
+            this.screen.Dispose();
+            this.batch.Dispose();
+            this.fill.Dispose();
         }
         public override void Start(TimeSpan totalGameTime)
         {
