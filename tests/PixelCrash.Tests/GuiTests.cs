@@ -199,9 +199,7 @@ namespace PixelCrash.Tests
 			Feed(menu);
 
 			Rectangle r = slider.GetScreenArea();
-			Mouse(new Point(r.X, r.Center.Y));
-			Mouse(new Point(r.X, r.Center.Y), true);
-			Mouse(new Point(r.X, r.Center.Y));
+			Click(new Point(r.X, r.Center.Y));
 			Assert.Equal((object)0f, gamma.Value);
 
 			menu.RemoveOption("Hints");
