@@ -24,9 +24,7 @@ namespace Indigo.Framework.Xml
 			var ele = new XElement("Enumeration", new XAttribute("valueType", typeof(T).Name));
 			foreach (var item in collection)
 			{
-				// The where-constraint makes this cast always succeed.
-				var xmlable = (IXmlSerializable<T>)item;
-				ele.Add(xmlable.ToXml());
+				ele.Add(item.ToXml());
 			}
 			ele.AddNameTo(name);
 			return ele;

@@ -19,8 +19,7 @@ namespace Indigo.Framework.Xml
         {
             foreach (XElement item in ele.Elements())
             {
-                var t = (IXmlSerializable<T>) Activator.CreateInstance<T>();
-                collection.Add(t.FromXml(item));
+                collection.Add(Activator.CreateInstance<T>().FromXml(item));
             }
         }
 

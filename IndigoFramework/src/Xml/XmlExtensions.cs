@@ -96,8 +96,7 @@ namespace Indigo.Framework.Xml
         {
             if (ele.Attribute("x") != null && ele.Attribute("y") != null)
             {
-                float? x = XElementIntegralAttributeToNullable.AttributeToFloat(ele, "x");
-                return new Vector2((float) x, ele.AttributeToFloat("y").Value);
+                return new Vector2(ele.AttributeToFloat("x").Value, ele.AttributeToFloat("y").Value);
             }
             return null;
         }
@@ -161,9 +160,8 @@ namespace Indigo.Framework.Xml
             if (ele.Attribute("left") != null && ele.Attribute("top") != null && ele.Attribute("width") != null &&
                 ele.Attribute("height") != null)
             {
-                int? x = XElementIntegralAttributeToNullable.AttributeToInt(ele, "left");
                 return
-                    new Rect((int) x, ele.AttributeToInt("top").Value, ele.AttributeToInt("width").Value,
+                    new Rect(ele.AttributeToInt("left").Value, ele.AttributeToInt("top").Value, ele.AttributeToInt("width").Value,
                                                   ele.AttributeToInt("height").Value);
             }
             return null;
@@ -226,10 +224,9 @@ namespace Indigo.Framework.Xml
         {
             if (ele.Attribute("duration") != null)
             {
-                string xml = XElementIntegralAttributeToNullable.AttributeToString(ele, "duration");
                 // Malformed text throws FormatException instead of returning null; only a missing
                 // attribute gives null.
-                return System.TimeSpan.Parse(xml, CultureInfo.InvariantCulture);
+                return System.TimeSpan.Parse(ele.AttributeToString("duration"), CultureInfo.InvariantCulture);
             }
 
             return null;
