@@ -9,14 +9,12 @@ namespace Indigo.Framework.Xna
         public static Color FromHSV(float h, float s, float v)
         {
             float red = 0f;
-            float blue = 0f;
             float green = 0f;
+            float blue = 0f;
 
-            // Arguments are passed in red, blue, green order and then forwarded to Color in the
-            // same order.
-            HSV.ToRGB(h, s, v, out red, out blue, out green);
+            HSV.ToRGB(h, s, v, out red, out green, out blue);
 
-            return new Color(red, blue, green);
+            return new Color(red, green, blue);
         }
     }
 }
