@@ -29,9 +29,7 @@ namespace Indigo.Framework.Xna
 			// always give unit length.
 			var angle = MathHelper.WrapAngle((float)(random.NextDouble() * Math.PI * 2));
 
-			var vector = new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle));
-
-			return vector;
+			return new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle));
 		}
 	}
 }

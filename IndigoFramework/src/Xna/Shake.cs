@@ -43,8 +43,7 @@ namespace Indigo.Framework.Xna
         /// <param name="elapsed">Amount of time passsed since last update</param>
         public Vector2 Update(TimeSpan elapsed)
         {
-            float time = (float)elapsed.TotalSeconds;
-            this.time += time;
+            this.time += (float)elapsed.TotalSeconds;
 
             //we are done shaking
             if (this.time > this.duration)

@@ -314,8 +314,7 @@ namespace Indigo.Framework.Xna.Input
             }
             else
             {
-                string error = "Received mouse input '" + inputCombi + "' but InputHandler has no corresponding registered event.";
-                Dev.WriteLine(LogType.Warning, error);
+                Dev.WriteLine(LogType.Warning, "Received mouse input '" + inputCombi + "' but InputHandler has no corresponding registered event.");
             }
         }
 
@@ -332,8 +331,7 @@ namespace Indigo.Framework.Xna.Input
             }
             else
             {
-                string error = "Received keyboard input '" + inputCombi + "' but InputHandler has no corresponding registered event.";
-                Dev.WriteLine(LogType.Warning, error);
+                Dev.WriteLine(LogType.Warning, "Received keyboard input '" + inputCombi + "' but InputHandler has no corresponding registered event.");
             }
         }
 
