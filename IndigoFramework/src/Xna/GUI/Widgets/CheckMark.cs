@@ -19,7 +19,7 @@ namespace Indigo.Framework.Xna.GUI.Widgets
 
         #region OnCheck
 
-        private CheckedEventHandler bc;
+        private CheckedEventHandler checkHandlers;
 
         /// <summary>
         /// Add and remove use a compare-exchange loop, so concurrent subscribers do not lose each
@@ -29,28 +29,28 @@ namespace Indigo.Framework.Xna.GUI.Widgets
         {
             add
             {
-                CheckedEventHandler onCheck = bc;
+                CheckedEventHandler onCheck = checkHandlers;
                 CheckedEventHandler initial;
                 do
                 {
                     initial = onCheck;
                     CheckedEventHandler combined = (CheckedEventHandler)Delegate.Combine(initial, value);
-                    // If another thread changed bc between the read and the swap, the swap fails
+                    // If another thread changed checkHandlers between the read and the swap, the swap fails
                     // and the loop retries using the new value.
                     onCheck = System.Threading.Interlocked.CompareExchange
-                        <CheckedEventHandler>(ref bc, combined, initial);
+                        <CheckedEventHandler>(ref checkHandlers, combined, initial);
                 } while (onCheck != initial);
             }
             remove
             {
-                CheckedEventHandler onCheck = bc;
+                CheckedEventHandler onCheck = checkHandlers;
                 CheckedEventHandler initial;
                 do
                 {
                     initial = onCheck;
                     CheckedEventHandler combined = (CheckedEventHandler)Delegate.Remove(initial, value);
                     onCheck = System.Threading.Interlocked.CompareExchange
-                        <CheckedEventHandler>(ref bc, combined, initial);
+                        <CheckedEventHandler>(ref checkHandlers, combined, initial);
                 } while (onCheck != initial);
             }
         }
@@ -130,9 +130,9 @@ namespace Indigo.Framework.Xna.GUI.Widgets
                 else
                 { texture = offTex; }
 
-                if (bc != null)
+                if (checkHandlers != null)
                 {
-                    bc(this, val);
+                    checkHandlers(this, val);
                 }
             }
         }
