@@ -136,18 +136,18 @@ namespace Indigo.Framework.Xna.GUI.Widgets
 
                 if (windowArea.Right > GuiManager.ScreenWidth || windowArea.Bottom > GuiManager.ScreenHeight)
                 {
-                    int globalX = x;
-                    int globalY = y;
+                    int localX = x;
+                    int localY = y;
 
                     if (windowArea.Right > GuiManager.ScreenWidth)
-                        globalX = GuiManager.ScreenWidth - parentWindowArea.X - windowArea.Width;
+                        localX = GuiManager.ScreenWidth - parentWindowArea.X - windowArea.Width;
 
                     if (windowArea.Bottom > GuiManager.ScreenHeight)
-                        globalY = GuiManager.ScreenHeight - parentWindowArea.Y - windowArea.Height;
+                        localY = GuiManager.ScreenHeight - parentWindowArea.Y - windowArea.Height;
 
                     // Recursive call; it ends once the menu fits. A menu larger than the screen is
                     // placed at a negative position.
-                    SetPosition(globalX, globalY);
+                    SetPosition(localX, localY);
                 }
             }
         }
