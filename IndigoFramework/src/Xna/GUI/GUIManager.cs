@@ -120,9 +120,8 @@ namespace Indigo.Framework.Xna.GUI
             if (this.children.Contains(widget) || (!string.IsNullOrEmpty(widget.Name)
                                                    && this.namedChildren.ContainsKey(widget.Name)))
             {
-                string debug = string.Format("Tried to add duplicate widget '{0}' to GUI.", widget.ToString(),
-                                             this.ToString());
-                Dev.WriteLine(LogType.Warning, debug);
+                Dev.WriteLine(LogType.Warning, string.Format("Tried to add duplicate widget '{0}' to GUI.", widget.ToString(),
+                                                             this.ToString()));
                 return false;
             }
 
@@ -153,9 +152,8 @@ namespace Indigo.Framework.Xna.GUI
             if (!this.children.Contains(widget) || (!string.IsNullOrEmpty(widget.Name)
                                                     && !this.namedChildren.ContainsKey(widget.Name)))
             {
-                string debug = string.Format("Tried to remove non-existing widget '{0}' from GUI.", widget.ToString(),
-                                             this.ToString());
-                Dev.WriteLine(LogType.Warning, debug);
+                Dev.WriteLine(LogType.Warning, string.Format("Tried to remove non-existing widget '{0}' from GUI.", widget.ToString(),
+                                                             this.ToString()));
                 return false;
             }
 

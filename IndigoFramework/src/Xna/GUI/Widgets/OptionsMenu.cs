@@ -381,8 +381,7 @@ namespace Indigo.Framework.Xna.GUI.Widgets
 			}
 			foreach (var i in keybinds.Values)
 			{
-				var ser = IEnumerableToXml.ToXml(i.Binds, i.Function.ToString());
-				kOptions.Add(ser);
+				kOptions.Add(IEnumerableToXml.ToXml(i.Binds, i.Function.ToString()));
 			}
 			return doc;
 		}
