@@ -20,8 +20,8 @@ namespace PixelCrash.Entities
             int type = 8;
             float speed = 500;
             int size = 128;
-            float speedRedux = .25f;
-            DeadPixel boss = new EndBoss(null, Vector2.Zero, speed, type, size, null, 100, speedRedux);
+            float dmgScalar = .25f;
+            DeadPixel boss = new EndBoss(null, Vector2.Zero, speed, type, size, null, 100, dmgScalar);
             // The AI gets its own generator seeded from the room's, so a room seed repeats its
             // behaviour.
             boss.AI = new BossAI(boss, Engine.Player, TimeSpan.FromSeconds(1.0), TimeSpan.FromSeconds(2.0), new MersenneTwister(room.Random.Next()));
@@ -53,11 +53,11 @@ namespace PixelCrash.Entities
             maxMoveSpeed += (maxMoveSpeed / 2) * maxChangeSpeed;
             int realsize = 32;
             if (size == 2) realsize = 64;
-            float realSpeed = 1.0f;
-            if (size == 2) realSpeed = .5f;
+            float dmgScalar = 1.0f;
+            if (size == 2) dmgScalar = .5f;
             // Health is 4 + 2 per size step; only size 2 doubles the drawn size to 64 and halves
-            // realSpeed.
-            DeadPixel enemy = new DeadPixel(null, Vector2.Zero, maxMoveSpeed, size, realsize, null, 4 + size * 2, realSpeed);
+            // dmgScalar.
+            DeadPixel enemy = new DeadPixel(null, Vector2.Zero, maxMoveSpeed, size, realsize, null, 4 + size * 2, dmgScalar);
             Vector2 place = Vector2.Zero;
 
             // Keeps the whole enemy inside the room; a room no wider than the enemy makes Next
@@ -84,14 +84,14 @@ namespace PixelCrash.Entities
             enemy.AI = enemyAI;
 
             //We start by getting color values between 0-1
-            Vector3 sblorb = color.ToVector3();
+            Vector3 rgb = color.ToVector3();
             // Each loop adds drops until a roll fails, so one colour channel at 1 gives 0.5 chance
             // per extra drop; the chance never drops below 0.2.
-            while (random.NextDouble() < Math.Max(sblorb.X / 2, .2f))
+            while (random.NextDouble() < Math.Max(rgb.X / 2, .2f))
                 enemy.Loot.Add(new RedPowerUp(null, .1f));
-            while (random.NextDouble() < Math.Max(sblorb.Y / 2, .2f))
+            while (random.NextDouble() < Math.Max(rgb.Y / 2, .2f))
                 enemy.Loot.Add(new GreenPowerUp(null, .1f));
-            while (random.NextDouble() < Math.Max(sblorb.Z / 2, .2f))
+            while (random.NextDouble() < Math.Max(rgb.Z / 2, .2f))
                 enemy.Loot.Add(new BluePowerUp(null, .1f));
             if (random.NextDouble() < 0.2)
                 enemy.Loot.Add(new HealthPowerUp(null));
