@@ -28,14 +28,14 @@ namespace PixelCrash.Entities
 			// Each stage spans an eighth of the starting hit points; with 4 hit points that is
 			// 0.5, giving thresholds 4, 3, 3, 2, 2, 1, 1 after rounding; the first equals the starting
 			// hit points, so the first hit begins stage 1.
-			double stages = hitPoints / 8d;
+			double stageSize = hitPoints / 8d;
 			double left = hitPoints;
 			// Entry zero is the full hit points, so stage 0 is the starting stage and later
 			// entries mark where each new stage begins.
 			stagePoints = new List<int> { hitPoints };
 			while (left > 0)
 			{
-				left -= stages;
+				left -= stageSize;
 				// The zero threshold is never added, so dying does not start a new stage.
 				if (left > 0)
 					stagePoints.Add(Calc.Round(left));
