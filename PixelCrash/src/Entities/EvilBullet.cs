@@ -27,7 +27,7 @@ namespace PixelCrash.Entities
 			// Spins one full turn per second; the modulo keeps a single long step from adding more
 			// than one turn.
 			this.Rotation += (float)((stepTime.TotalSeconds % 1) / 1 *(Math.PI)*2);
-			if (this.Rotation > (double)(Math.PI / 2 * 4))
+			if (this.Rotation > Math.PI / 2 * 4)
 				this.Rotation -= (float)(Math.PI / 2 * 4);
 		}
 

@@ -47,7 +47,7 @@ namespace PixelCrash.Entities
 
 			// Half a turn per second of step time.
 			this.Rotation += (float)((stepTime.TotalSeconds / 2 % 1) / 1 * (Math.PI) * 2);
-			if (this.Rotation > (double)(Math.PI / 2 * 4))
+			if (this.Rotation > Math.PI / 2 * 4)
 				this.Rotation -= (float)(Math.PI / 2 * 4);
 			scale *= this.sizeMultiplier;
 		}

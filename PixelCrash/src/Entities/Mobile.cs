@@ -136,7 +136,7 @@ namespace PixelCrash.Entities
                 Stop();
             }
             // Shake for dmg^1/2 (?) amount of shake (and time)
-            CreateShake((float)Math.Sqrt((double)dmg));
+            CreateShake((float)Math.Sqrt(dmg));
         }
 
         protected virtual void CreateShake(float perc)

@@ -182,7 +182,7 @@ namespace PixelCrash.Entities
             // GearRate shortens the wait by a quarter of the base interval, 0.0625 seconds. It
             // does not stack with Red special, which already halves the interval.
             if (HasGear(typeof(GearRate)) && !(special && mode == PlayerMode.Red))
-                gearBonus = TimeSpan.FromTicks((long)(baseFireInterval.Ticks * 0.25f).Round());
+                gearBonus = TimeSpan.FromTicks((baseFireInterval.Ticks * 0.25f).Round());
             if (time >= lastFire + fireInterval - gearBonus)
             {
                 BulletPattern.Fire(this, target);

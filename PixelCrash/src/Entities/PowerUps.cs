@@ -41,7 +41,7 @@ namespace PixelCrash.Entities
 				// One full turn every five seconds: 1/5 × 2π radians per second of step time.
 				Rotation += (float)(stepTime.TotalSeconds/5*(Math.PI)*2);
 				// Wraps the angle back into [0, 2π) so it never grows without bound.
-				if (Rotation > (double)(Math.PI/2*4))
+				if (Rotation > Math.PI/2*4)
 					Rotation -= (float)(Math.PI/2*4);
 			}
 			// Clears movement each step, so a seeking pickup only moves in steps where
