@@ -156,10 +156,9 @@ namespace PixelCrash.AI
                 firing = true;
 
 
-            Vector2 dir = target;
             // The swing is sin(FireTime*25π)/4, so at most ±0.25 radians; it only changes if the
             // caller updates FireTime.
-            Fire(from, Vector2Extensions.Rotate(dir, (float)Math.Sin(FireTime.TotalSeconds * MathHelper.Pi * 25) / 4), true);
+            Fire(from, Vector2Extensions.Rotate(target, (float)Math.Sin(FireTime.TotalSeconds * MathHelper.Pi * 25) / 4), true);
             if (!firing)
                 target = Vector2.Zero;
             return !firing;
