@@ -832,8 +832,8 @@ namespace PixelCrash.GameModes {
 
 			post.Parameters["Time"].SetValue((float)actualGameTime.TotalSeconds);
 
-			Vector2 offsetGilligan = Vector2.Zero;
-			Vector2 offsetGilligan2 = Vector2.Zero;
+			Vector2 roomOffset = Vector2.Zero;
+			Vector2 nextRoomOffset = Vector2.Zero;
 
 			Color clearColor = room.Color;
 
@@ -869,20 +869,20 @@ namespace PixelCrash.GameModes {
 					// The old room slides out as the new one slides in from the opposite side. The
 					// two offsets always add up to one screen, so there is no gap between them.
 					if (room.X < nextRoom.X) {
-						offsetGilligan.X -= zoneSwitch.Modifier * Engine.ScreenWidth;
-						offsetGilligan2.X = (1 - zoneSwitch.Modifier) * Engine.ScreenWidth;
+						roomOffset.X -= zoneSwitch.Modifier * Engine.ScreenWidth;
+						nextRoomOffset.X = (1 - zoneSwitch.Modifier) * Engine.ScreenWidth;
 					}
 					else if (room.X > nextRoom.X) {
-						offsetGilligan.X += zoneSwitch.Modifier * Engine.ScreenWidth;
-						offsetGilligan2.X = (1 - zoneSwitch.Modifier) * -Engine.ScreenWidth;
+						roomOffset.X += zoneSwitch.Modifier * Engine.ScreenWidth;
+						nextRoomOffset.X = (1 - zoneSwitch.Modifier) * -Engine.ScreenWidth;
 					}
 					if (room.Y < nextRoom.Y) {
-						offsetGilligan.Y -= zoneSwitch.Modifier * Engine.ScreenHeight;
-						offsetGilligan2.Y = (1 - zoneSwitch.Modifier) * Engine.ScreenHeight;
+						roomOffset.Y -= zoneSwitch.Modifier * Engine.ScreenHeight;
+						nextRoomOffset.Y = (1 - zoneSwitch.Modifier) * Engine.ScreenHeight;
 					}
 					else if (room.Y > nextRoom.Y) {
-						offsetGilligan.Y += zoneSwitch.Modifier * Engine.ScreenHeight;
-						offsetGilligan2.Y = (1 - zoneSwitch.Modifier) * -Engine.ScreenHeight;
+						roomOffset.Y += zoneSwitch.Modifier * Engine.ScreenHeight;
+						nextRoomOffset.Y = (1 - zoneSwitch.Modifier) * -Engine.ScreenHeight;
 					}
 
 					GraphicsDevice.SetRenderTarget(nextScreen);
@@ -916,9 +916,9 @@ namespace PixelCrash.GameModes {
 
 			spriteBatch.Begin(SpriteSortMode.Immediate, effect: eff);
 
-			spriteBatch.Draw(screen, offsetGilligan + effectOffset, Microsoft.Xna.Framework.Color.White.Mix(room.Color, .1f));
+			spriteBatch.Draw(screen, roomOffset + effectOffset, Microsoft.Xna.Framework.Color.White.Mix(room.Color, .1f));
 			if(nextRoom != null)
-				spriteBatch.Draw(nextScreen, offsetGilligan2 + effectOffset, Microsoft.Xna.Framework.Color.White.Mix(nextRoom.Color, .1f));
+				spriteBatch.Draw(nextScreen, nextRoomOffset + effectOffset, Microsoft.Xna.Framework.Color.White.Mix(nextRoom.Color, .1f));
 
 			spriteBatch.End();
 
