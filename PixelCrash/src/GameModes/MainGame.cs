@@ -127,7 +127,7 @@ namespace PixelCrash.GameModes {
 				rooms[p.X, p.Y] = new Room(p.X, p.Y, c, (int)c.PackedValue);
 				// Rec. 601 luma scaled to 0..1. Hazard is the darkness on a 0..10 scale: pure
 				// white gives 0, black gives 10, and mid grey (128) gives 5.
-				float lum = ((.299f * (float)c.R) + (.587f * (float)c.G) + (.114f * (float)c.B)) / 255f;
+				float lum = ((.299f * c.R) + (.587f * c.G) + (.114f * c.B)) / 255f;
 				rooms[p.X, p.Y].Hazard = (int)Math.Round((1 - lum) * 10);
 				// A strict > means the first of several equally bright colours is kept. The
 				// brightest room becomes the path's start point.
@@ -152,7 +152,7 @@ namespace PixelCrash.GameModes {
 					// Rooms other than start and boss get extra hazard equal to their rounded grid
 					// distance from the brightest room; a room two across and one down adds
 					// round(√5) = 2.
-					r.Hazard += (int)Math.Round((new Vector2((float)r.X, (float)r.Y) - new Vector2(luminLoc.X, luminLoc.Y)).Length());
+					r.Hazard += (int)Math.Round((new Vector2(r.X, r.Y) - new Vector2(luminLoc.X, luminLoc.Y)).Length());
 					r.Spawn();
 				}
 
@@ -983,10 +983,10 @@ namespace PixelCrash.GameModes {
 							spriteBatch.Draw(bigArrow, new Vector2(room.Width * .05f, (room.Height - bigArrow.Height) / 2), null, col, 0, Vector2.Zero, 1, SpriteEffects.FlipHorizontally, 0);
 							break;
 						case CellConnection.Down:
-							spriteBatch.Draw(bigArrow, new Vector2((int)((room.Width - bigArrow.Height / 2) / 2), room.Height * .95f - bigArrow.Width / 2), null, col, (float)Math.PI / 2, new Vector2((int)(bigArrow.Width / 2), (int)(bigArrow.Height / 2)), 1, SpriteEffects.None, 0);
+							spriteBatch.Draw(bigArrow, new Vector2((room.Width - bigArrow.Height / 2) / 2, room.Height * .95f - bigArrow.Width / 2), null, col, (float)Math.PI / 2, new Vector2(bigArrow.Width / 2, bigArrow.Height / 2), 1, SpriteEffects.None, 0);
 							break;
 						case CellConnection.Up:
-							spriteBatch.Draw(bigArrow, new Vector2((int)((room.Width - bigArrow.Height / 2) / 2), room.Height * .05f + bigArrow.Width / 2), null, col, -(float)Math.PI / 2, new Vector2((int)(bigArrow.Width / 2), (int)(bigArrow.Height / 2)), 1, SpriteEffects.None, 0);
+							spriteBatch.Draw(bigArrow, new Vector2((room.Width - bigArrow.Height / 2) / 2, room.Height * .05f + bigArrow.Width / 2), null, col, -(float)Math.PI / 2, new Vector2(bigArrow.Width / 2, bigArrow.Height / 2), 1, SpriteEffects.None, 0);
 							break;
 					}
 				}
@@ -1056,21 +1056,21 @@ namespace PixelCrash.GameModes {
 
 			int dm = 3;
 			spriteBatch.Draw(fill, new Rectangle(x + gutter, y, w - gutter * 2, redBar.Height), Microsoft.Xna.Framework.Color.White * .5f);
-			spriteBatch.Draw(redBar, new Rectangle(x + gutter + dm, y + dm, (int)Math.Round((float)(w - (gutter * 2) - (dm * 2)) * player.RedPower), redBar.Height - dm * 2), new Rectangle(0, 0, (int)Math.Round(redBar.Width * player.RedPower), redBar.Height), Microsoft.Xna.Framework.Color.White);
+			spriteBatch.Draw(redBar, new Rectangle(x + gutter + dm, y + dm, (int)Math.Round((w - (gutter * 2) - (dm * 2)) * player.RedPower), redBar.Height - dm * 2), new Rectangle(0, 0, (int)Math.Round(redBar.Width * player.RedPower), redBar.Height), Microsoft.Xna.Framework.Color.White);
 			if(player.Special && player.Mode == PlayerMode.Red) // Glow
-				spriteBatch.Draw(fill, new Rectangle(x + gutter + dm, y + dm, (int)Math.Round((float)(w - (gutter * 2) - (dm * 2)) * player.RedPower), redBar.Height - dm * 2), Color.White * (float)((Math.Sin(actualGameTime.TotalSeconds * 8) * .2f + .33f)));
+				spriteBatch.Draw(fill, new Rectangle(x + gutter + dm, y + dm, (int)Math.Round((w - (gutter * 2) - (dm * 2)) * player.RedPower), redBar.Height - dm * 2), Color.White * (float)((Math.Sin(actualGameTime.TotalSeconds * 8) * .2f + .33f)));
 			y += redBar.Height + gutter;
 
 			spriteBatch.Draw(fill, new Rectangle(x + gutter, y, w - gutter * 2, greenBar.Height), Microsoft.Xna.Framework.Color.White * .5f);
-			spriteBatch.Draw(greenBar, new Rectangle(x + gutter + dm, y + dm, (int)Math.Round((float)(w - (gutter * 2) - (dm * 2)) * player.GreenPower), greenBar.Height - dm * 2), new Rectangle(0, 0, (int)Math.Round(greenBar.Width * player.GreenPower), greenBar.Height), Microsoft.Xna.Framework.Color.White);
+			spriteBatch.Draw(greenBar, new Rectangle(x + gutter + dm, y + dm, (int)Math.Round((w - (gutter * 2) - (dm * 2)) * player.GreenPower), greenBar.Height - dm * 2), new Rectangle(0, 0, (int)Math.Round(greenBar.Width * player.GreenPower), greenBar.Height), Microsoft.Xna.Framework.Color.White);
 			if(player.Special && player.Mode == PlayerMode.Green) // Glow
-				spriteBatch.Draw(fill, new Rectangle(x + gutter + dm, y + dm, (int)Math.Round((float)(w - (gutter * 2) - (dm * 2)) * player.GreenPower), greenBar.Height - dm * 2), Color.White * (float)((Math.Sin(actualGameTime.TotalSeconds * 8 * 3) * .2f + .25)));
+				spriteBatch.Draw(fill, new Rectangle(x + gutter + dm, y + dm, (int)Math.Round((w - (gutter * 2) - (dm * 2)) * player.GreenPower), greenBar.Height - dm * 2), Color.White * (float)((Math.Sin(actualGameTime.TotalSeconds * 8 * 3) * .2f + .25)));
 			y += greenBar.Height + gutter;
 
 			spriteBatch.Draw(fill, new Rectangle(x + gutter, y, w - gutter * 2, blueBar.Height), Microsoft.Xna.Framework.Color.White * .5f);
-			spriteBatch.Draw(blueBar, new Rectangle(x + gutter + dm, y + dm, (int)Math.Round((float)(w - (gutter * 2) - (dm * 2)) * player.BluePower), blueBar.Height - dm * 2), new Rectangle(0, 0, (int)Math.Round(blueBar.Width * player.BluePower), blueBar.Height), Microsoft.Xna.Framework.Color.White);
+			spriteBatch.Draw(blueBar, new Rectangle(x + gutter + dm, y + dm, (int)Math.Round((w - (gutter * 2) - (dm * 2)) * player.BluePower), blueBar.Height - dm * 2), new Rectangle(0, 0, (int)Math.Round(blueBar.Width * player.BluePower), blueBar.Height), Microsoft.Xna.Framework.Color.White);
 			if(player.Special && player.Mode == PlayerMode.Blue) // Glow
-				spriteBatch.Draw(fill, new Rectangle(x + gutter + dm, y + dm, (int)Math.Round((float)(w - (gutter * 2) - (dm * 2)) * player.BluePower), blueBar.Height - dm * 2), Color.White * (float)((Math.Sin(actualGameTime.TotalSeconds * 8) * .2f + .4f)));
+				spriteBatch.Draw(fill, new Rectangle(x + gutter + dm, y + dm, (int)Math.Round((w - (gutter * 2) - (dm * 2)) * player.BluePower), blueBar.Height - dm * 2), Color.White * (float)((Math.Sin(actualGameTime.TotalSeconds * 8) * .2f + .4f)));
 			y += blueBar.Height + gutter;
 
 			y += gutter;

@@ -331,14 +331,14 @@ namespace PixelCrash.GameModes
             {
                 // Shrinks the logo from its start scale towards 0.5 while entering options.
                 float amount = this.logoScaleStart - 0.5f;
-                this.logoScale = (1 - (float)this.enterOptionsTime.Modifier) * amount + 0.5f;
+                this.logoScale = (1 - this.enterOptionsTime.Modifier) * amount + 0.5f;
             }
 
             if (this.exitOptionsTime != null && this.timeOuts.Contains(this.exitOptionsTime))
             {
                 // Grows the logo from its start scale back to 1 while leaving options.
                 float amount = 1 - this.logoScaleStart;
-                this.logoScale = (float)this.exitOptionsTime.Modifier * amount + this.logoScaleStart;
+                this.logoScale = this.exitOptionsTime.Modifier * amount + this.logoScaleStart;
             }
         }
         public override void Draw(TimeSpan totalGameTime)
@@ -417,7 +417,7 @@ namespace PixelCrash.GameModes
             // top.
             this.batch.Draw(this.logo, new Vector2(Engine.ScreenWidth / 2, 24 + this.logo.Height / 2 * this.logoScale), null, Color.White, 0, new Vector2(this.logo.Width / 2, this.logo.Height / 2), this.logoScale, SpriteEffects.None, 0);
             if (this.timeOuts.Contains(this.fadeOutTime))
-                this.batch.Draw(this.fill, new Rectangle(0, 0, Engine.ScreenWidth, Engine.ScreenHeight), Color.Black * (float)this.fadeOutTime.Modifier);
+                this.batch.Draw(this.fill, new Rectangle(0, 0, Engine.ScreenWidth, Engine.ScreenHeight), Color.Black * this.fadeOutTime.Modifier);
             this.batch.End();
 
             base.Draw(totalGameTime);
