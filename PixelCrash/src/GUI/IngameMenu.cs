@@ -38,14 +38,14 @@ namespace PixelCrash.GUI
 				w.FontSize *= 1.5f;
 
 			// center each child and spread them out along the length of the panel
-			int x = 26;
-			int y = 20;
+			int nextY = 26;
+			int spacing = 20;
 			foreach (var w in Children)
 			{
 				// The first button sits at y 46 (26 + 20); each next one starts 20 pixels below
 				// the previous button's bottom edge.
-				w.SetPosition((Width - w.Width) / 2, x += y);
-				x += w.Height;
+				w.SetPosition((Width - w.Width) / 2, nextY += spacing);
+				nextY += w.Height;
 			}
 		}
 	}
