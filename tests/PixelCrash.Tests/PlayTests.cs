@@ -21,16 +21,16 @@ using Xunit;
 namespace PixelCrash.Tests
 {
 	/// <summary>
-	/// Issue 8's jobs, played through the running game (DeviceFixture's Manager): frames run with
+	/// The game as a player meets it, played through the running game (DeviceFixture's Manager): frames run with
 	/// RunOneFrame, keys go through the current mode's input handlers, clicks through the GUI's widgets.
 	/// </summary>
 	[Collection("Device")]
-	public class JobTests
+	public class PlayTests
 	{
 		const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
 		readonly Manager game;
 
-		public JobTests(DeviceFixture fx)
+		public PlayTests(DeviceFixture fx)
 		{
 			game = fx.Game;
 		}
@@ -156,7 +156,7 @@ namespace PixelCrash.Tests
 		}
 
 		[Fact]
-		public void Job1_StartShowsTheTitleWhoseIntroDropsThePixel()
+		public void StartShowsTheTitleWhoseIntroDropsThePixel()
 		{
 			typeof(Manager).GetMethod("ActivateDefaultMode", Any).Invoke(game, null);
 			game.RunOneFrame();
@@ -169,7 +169,7 @@ namespace PixelCrash.Tests
 		}
 
 		[Fact]
-		public void Job2_AnyKeyDropsTheMainMenuInWithImportAndCreditsDisabled()
+		public void AnyKeyDropsTheMainMenuInWithImportAndCreditsDisabled()
 		{
 			Start(new TitleScreen(game));
 			MainMenu menu = Get(Mode, "mainMenu");
@@ -182,7 +182,7 @@ namespace PixelCrash.Tests
 		}
 
 		[Fact]
-		public void Job3_OptionsApplyAndEscapeSavesThemToOptionsXmlThatIsReadOnEntering()
+		public void OptionsApplyAndEscapeSavesThemToOptionsXmlThatIsReadOnEntering()
 		{
 			KeepingOptions(() =>
 			{
@@ -211,7 +211,7 @@ namespace PixelCrash.Tests
 		}
 
 		[Fact]
-		public void Job3_FullscreenToggledOnTheTitleResizesItsTVTargetToTheBackBuffer()
+		public void FullscreenToggledOnTheTitleResizesItsTVTargetToTheBackBuffer()
 		{
 			TitleScreen title = Start(new TitleScreen(game));
 			game.ToggleFullscreen();
@@ -228,7 +228,7 @@ namespace PixelCrash.Tests
 		}
 
 		[Fact]
-		public void Job4_RandomGameFadesIntoASixBySixLevelWithThePlayerInTheStartRoom()
+		public void RandomGameFadesIntoASixBySixLevelWithThePlayerInTheStartRoom()
 		{
 			Click(TitleMenu().StoryMode);
 			Run(.5);
@@ -243,7 +243,7 @@ namespace PixelCrash.Tests
 		}
 
 		[Fact]
-		public void Job5_MovementKeysMoveThePlayerAndModeKeysChangeItsMode()
+		public void MovementKeysMoveThePlayerAndModeKeysChangeItsMode()
 		{
 			MainGame main = Start(new MainGame(game));
 			Player player = Get(main, "player");
@@ -261,7 +261,7 @@ namespace PixelCrash.Tests
 		}
 
 		[Fact]
-		public void Job6_RoomsSpawnEnemiesByHazardWithAIsAimedAtThePlayer()
+		public void RoomsSpawnEnemiesByHazardWithAIsAimedAtThePlayer()
 		{
 			MainGame main = Start(new MainGame(game));
 			Room[,] rooms = Get(main, "rooms");
@@ -285,7 +285,7 @@ namespace PixelCrash.Tests
 		}
 
 		[Fact]
-		public void Job7_WalkingOutOfAClearedRoomSlidesIntoTheConnectedNeighbour()
+		public void WalkingOutOfAClearedRoomSlidesIntoTheConnectedNeighbour()
 		{
 			MainGame main = Start(new MainGame(game));
 			Room start = Get(main, "room");
@@ -306,7 +306,7 @@ namespace PixelCrash.Tests
 		}
 
 		[Fact]
-		public void Job8_KillingTheBossShowsYouWinBouncingThenHolding()
+		public void KillingTheBossShowsYouWinBouncingThenHolding()
 		{
 			MainGame main = Start(new MainGame(game));
 			Room[,] rooms = Get(main, "rooms");
@@ -328,7 +328,7 @@ namespace PixelCrash.Tests
 		}
 
 		[Fact]
-		public void Job9_EscapePausesWithAMenuWhoseContinueResumesAndExitGoesToTheTitle()
+		public void EscapePausesWithAMenuWhoseContinueResumesAndExitGoesToTheTitle()
 		{
 			MainGame main = Start(new MainGame(game));
 			IngameMenu menu = Get(main, "mainMenu");
@@ -348,7 +348,7 @@ namespace PixelCrash.Tests
 		}
 
 		[Fact]
-		public void Job10_F12SavesAScreenshotFile()
+		public void F12SavesAScreenshotFile()
 		{
 			TitleMenu();
 			string[] before = Directory.GetFiles(".", "PixelCrash *");
@@ -366,7 +366,7 @@ namespace PixelCrash.Tests
 			}
 		}
 
-		/// <summary>Issue 4: a click on a key slot asks GameManager for a key; F12 is refused, Escape cancels, another key binds.</summary>
+		/// <summary>A click on a key slot asks GameManager for a key; F12 is refused, Escape cancels, another key binds.</summary>
 		[Fact]
 		public void KeybindThroughGameManagerRefusesTheScreenshotKeyCancelsOnEscapeAndBinds()
 		{
