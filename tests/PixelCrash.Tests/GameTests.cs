@@ -79,7 +79,7 @@ namespace PixelCrash.Tests
 			return Enumerable.Range(0, count).Select(i => new Color(bytes[i * 3], bytes[i * 3 + 1], bytes[i * 3 + 2])).ToArray();
 		}
 
-		static float Lum(Color c) { return ((.299f * (float)c.R) + (.587f * (float)c.G) + (.114f * (float)c.B)) / 255f; }
+		static float Lum(Color c) { return ((.299f * c.R) + (.587f * c.G) + (.114f * c.B)) / 255f; }
 
 		static Point Step(Point p, CellConnection c)
 		{
